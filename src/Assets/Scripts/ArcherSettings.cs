@@ -70,7 +70,7 @@ public class ArcherSettings
     /// <returns>A randomly selected bow from what's available</returns>
     public Bow PickBow()
     {
-        int weightIndex = drawWeightIndex[Randomizer.Range(0, drawWeightIndex.Count - 1)];
+        int weightIndex = drawWeightIndex[Randomizer.Range(0, drawWeightIndex.Count)];
         return BowManager.Instance.getBow(projectileMassIndex, weightIndex);
     }
 

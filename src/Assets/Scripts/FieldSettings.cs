@@ -49,11 +49,8 @@ public class FieldSettings
     public static FieldSettings Load(string directory)
     {
         string path = Path.Combine(directory, "settings.dat");
-        FileStream fs = File.OpenRead(path);
-        BinaryFormatter formatter = new BinaryFormatter();
-        var settings = (FieldSettings) formatter.Deserialize(fs);
-        fs.Close();
-        return settings;
+        string json = File.ReadAllText(path);
+        return JsonUtility.FromJson<FieldSettings>(json);
     }
 
     public void SetScrumDistance(float meters)

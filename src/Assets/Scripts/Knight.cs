@@ -231,7 +231,8 @@ public class Knight
 
     public void DamageKnight()
     {
-
+        knightInjuries += 1;
+        UpdateKnight();
     }
 
     public void UpdateKnight()

@@ -4,7 +4,7 @@ public static class PunctureCalculator
 {
     private static int GetAngleIndex(float angle)
     {
-        return Mathf.RoundToInt(angle / 10f) * 5;
+        return Mathf.RoundToInt(Mathf.Min(angle / 10f, 4)) * 5;
     }
 
     private static int GetThicknessIndex(float thickness)

@@ -44,7 +44,7 @@ public static class TargetSelector
 			return false;
 		}
 		
-		ScoredKnight selected = scoredTargets[Randomizer.Range(0, scoredTargets.Count - 1)];
+		ScoredKnight selected = scoredTargets[Randomizer.Range(0, scoredTargets.Count)];
 		target = selected.knight;
 		return true;
 	}
