@@ -37,7 +37,7 @@ public class Host
     public GameObject Find(string path)
     {
         string[] names = path.Split('/');
-        Transform found = EngineLoop.Roots().LastOrDefault(r => r.name == names[0])?.transform;
+        Transform found = EngineLoop.Roots().FirstOrDefault(r => r.name == names[0])?.transform;
         foreach (string name in names.Skip(1))
         {
             found = found == null ? null : Enumerable.Range(0, found.childCount).Select(found.GetChild).FirstOrDefault(c => c.name == name);

@@ -246,8 +246,6 @@ namespace UnityEngine
     /// <summary>The hooks the host needs: step a frame, and unload everything.</summary>
     public static class EngineLoop
     {
-        public static int frameCount { get; private set; }
-
         /// <summary>One frame: Start for the newly enabled scripts, then FixedUpdate, then Update.</summary>
         public static void Step(float deltaTime)
         {
@@ -264,7 +262,6 @@ namespace UnityEngine
                     if (b.live && b.started) Engine.Send(b, message);
                 }
             }
-            frameCount++;
         }
 
         /// <summary>The live objects that have no parent, in the order they were made.</summary>

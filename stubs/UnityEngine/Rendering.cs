@@ -38,7 +38,6 @@ namespace UnityEngine
         public Color endColor = Color.white;
         [SerializeField] Vector3[] positions = new Vector3[2];
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
