@@ -83,6 +83,7 @@ public class Host
             MemberInfo field = (MemberInfo)type.GetField(member) ?? type.GetProperty(member);
             if (field == null) continue;
             if (value == null) return Show(field is FieldInfo f ? f.GetValue(c) : ((PropertyInfo)field).GetValue(c));
+            Unquote(ref value);
             if (field is FieldInfo info) info.SetValue(c, Convert(value, info.FieldType));
             else ((PropertyInfo)field).SetValue(c, Convert(value, ((PropertyInfo)field).PropertyType));
             return null;
@@ -93,8 +94,7 @@ public class Host
     // a quoted value goes to a string parameter; otherwise a number or bool parameter is tried first
     static string Call(Component c, MethodInfo[] methods, string value)
     {
-        bool quoted = value != null && value.Length > 1 && value.StartsWith("\"") && value.EndsWith("\"");
-        if (quoted) value = value.Substring(1, value.Length - 2);
+        bool quoted = Unquote(ref value);
         foreach (MethodInfo m in methods.OrderBy(m => m.GetParameters().FirstOrDefault()?.ParameterType == typeof(string) != quoted))
         {
             ParameterInfo[] parameters = m.GetParameters();
@@ -106,6 +106,13 @@ public class Host
             catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
         throw new ArgumentException($"no overload of {methods[0].Name} takes '{value}'");
+    }
+
+    static bool Unquote(ref string value)
+    {
+        bool quoted = value != null && value.Length > 1 && value.StartsWith("\"") && value.EndsWith("\"");
+        if (quoted) value = value.Substring(1, value.Length - 2);
+        return quoted;
     }
 
     static object Convert(string value, Type type) =>

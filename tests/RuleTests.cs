@@ -96,6 +96,15 @@ public class KnightTests
         Assert.Equal((false, 0), (knight.IsAlive(), knight.horseInjuries));
         Assert.True(cell.IsEmpty() && cell.body);
     }
+
+    [Fact]
+    public void ARestartPutsEveryKnightBackOnItsStartCell()
+    {
+        At(19, 1).TakeMove(Scene.Field);
+        At(19, 0).TakeMove(Scene.Field); // onto the start cell of the knight reset before it
+        host.Do("Simulation Manager.RestartSimulation");
+        Assert.All(Scene.Field.knights, k => Assert.Same(k, k.startPosition.knight));
+    }
 }
 
 public class ArcherSettingsTests
@@ -228,5 +237,58 @@ public class MenuTests
         Assert.Equal((10, 2f), (settings.padding, settings.cellWidth));
         Assert.Equal(1, SimulationSettings.Instance.trialsScheduled);
         Assert.Equal("1", host.Find<TMPro.TMP_InputField>("Main Menu/repetitions").text);
+    }
+
+    [Fact]
+    public void AFieldEmptiedFromTheExampleIsSkipped()
+    {
+        Host host = Scene.Start();
+        host.Do("Settings/xInput.text 6", "Settings/xInput.text \"\"", "Settings.ApplySettings");
+        Assert.Equal(10, SimulationSettings.Instance.fieldSettings.knightFormationWidth);
+    }
+}
+
+public class TrialTests
+{
+    readonly Host host = Scene.Start();
+
+    // 8 knights by 3, the default formation and its mirror shooting every second
+    void Arm(params string[] archerSettings)
+    {
+        Randomizer.SetSeed(1);
+        host.Do("Main Menu.ValidateFormationWidth 8", "Main Menu.ValidateFormationDepth 3", "wait 0.02");
+        host.Do(archerSettings);
+        host.PlaceArchers();
+    }
+
+    Archer[] Archers() => host.Find<Field3D>("Field").archerFormations.SelectMany(f => f.GetComponentsInChildren<Archer>()).ToArray();
+
+    [Fact]
+    public void ARestartClearsTheArchersCounts()
+    {
+        Arm();
+        host.Simulate(1);
+        host.Do("Simulation Manager.RestartSimulation");
+        Assert.All(Archers(), a => Assert.Equal(0, a.arrowsFired));
+    }
+
+    [Fact]
+    public void ABatchStartedAfterTheResultsRunsOnAFreshField()
+    {
+        Arm();
+        host.Simulate(1);
+        host.Do("Main Menu.ActivateResultsMenu", "Results.SetMainMenu");
+        Assert.Equal(24, Scene.Field.alive);
+        host.Do("Simulation Manager.BeginSimulation", "wait 0.5");
+        Assert.Equal(0, SimulationSettings.Instance.trialsCompleted);
+    }
+
+    [Fact]
+    public void AnArcherStopsAtMaxArrows()
+    {
+        Arm("Main Menu.ActivateArcherSettings", "wait 0.02", "Archer Settings/maxArrows.text 1", "Archer Settings.OnApplyButtonPressed",
+            "Archer Settings.ReturnToMainMenu", "wait 0.02");
+        host.Simulate(1);
+        Assert.All(Archers(), a => Assert.InRange(a.arrowsFired, 0, 1));
     }
 }

@@ -56,7 +56,7 @@ public class Archer : MonoBehaviour
         if (cooldown > 0) {
             cooldown -= timestep;
         }
-        if (cooldown < 0 && targets.Count > 0 && TargetSelector.TrySelect(transform, targets, out Knight target)) {
+        if (cooldown < 0 && arrowsFired < settings.maxArrows && targets.Count > 0 && TargetSelector.TrySelect(transform, targets, out Knight target)) {
             (Vector3 aim, float angle) = CalculateShot(target.GetTargetTransform().position);
             Shoot(aim, angle);
             cooldown += firingSpeed;

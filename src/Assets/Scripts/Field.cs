@@ -202,6 +202,7 @@ public class Field
         foreach (Knight knight in knights) {
             knight.ResetSimulation();
         }
+        field3D.ResetArchers();
         alive = knights.Count;
         scrumReached = false;
         updateDisplay();

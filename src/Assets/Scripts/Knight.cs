@@ -260,7 +260,9 @@ public class Knight
     public void ResetSimulation()
     {
         currentPosition.SetBody(false);
-        currentPosition.SetKnight();
+        if (currentPosition.knight == this) {
+            currentPosition.SetKnight();
+        }
         currentPosition = startPosition;
         currentPosition.SetKnight(this);
         currentPosition.SetBody(false);

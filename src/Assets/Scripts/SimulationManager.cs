@@ -81,6 +81,7 @@ public class SimulationManager : MonoBehaviour {
         timer = updateInterval;
         complete = false;
         active = false;
+        field.Reset();
     }
 
     void SetupSimulationDisplay() {
