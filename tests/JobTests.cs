@@ -18,12 +18,13 @@ public class JobTests
         Transform rig = host.Find("Field/Camera Rig").transform;
         Vector3 rigBefore = rig.position;
         host.Do("Main Menu.ValidatePadding 2", "Main Menu.ValidateFormationWidth 4", "Main Menu.ValidateFormationDepth 3",
-            "Main Menu.ValidateScrum 12", "Main Menu.ValidateCellLength 4", "Main Menu.UpdateCellWidth 0.25");
+            "Main Menu.ValidateScrum 12", "Main Menu.ValidateCellLength 2", "Main Menu.UpdateCellLength 0.75", "Main Menu.UpdateCellWidth 0.25");
         host.Wait(0.1f);
 
         Assert.Equal((8, 6), (field3D.width, field3D.length)); // 4 + 2 padding a side; 12 m / 4 m + 3 rows
         Assert.Equal(12, Scene.Field.knights.Count);
-        Scene.Near(new Vector3(3 * 2.25f, 0, 2 * 4f), field3D.tiles[3, 2].transform.localPosition);
+        Scene.Near(new Vector3(3 * 2f, 0, 2 * 4f), field3D.tiles[3, 2].transform.localPosition); // the scroller runs from 1 to 5 m
+        Assert.Same(host.Find<CellValues>("Simulation Manager"), SimulationSettings.Instance.displayValues);
         Assert.True(field3D.tiles[2, 0].knightContainer.activeSelf);
         Assert.False(field3D.tiles[1, 0].knightContainer.activeSelf);
         Assert.Same(rig, Camera.main.transform.parent);
@@ -112,10 +113,13 @@ public class JobTests
     public void ArcherPlacementAddsTheFormationAndItsMirror()
     {
         Host host = Scene.Start();
+        host.Do("Main Menu.ValidateCellWidth 10", "Main Menu.ValidatePadding 11", "wait 0.1"); // 320 m wide
         host.Do("Main Menu.ActivateArcherPlacement", "wait 0.1", "Archer Placement.UpdateFormationRows 2",
             "Archer Placement.UpdateFormationColumns 3", "Archer Placement.X_ValidateIndicatorPosition 0.25",
-            "Archer Placement.XOffset_Update \"2\"", "Archer Placement.OnMirrorToggle true", "wait 0.1",
-            "Archer Placement.PlaceFormation");
+            "Archer Placement.XOffset_Update \"2\"", "Archer Placement.OnMirrorToggle true", "wait 0.1");
+        float aspect = (float)Screen.width / Screen.height; // the whole width in the horizontal field of view
+        Assert.Equal(160f / (Mathf.Tan(30f * Mathf.Deg2Rad) * aspect), Camera.main.transform.position.y, 2);
+        host.Do("Main Menu.ValidatePadding 12", "wait 0.1", "Archer Placement.PlaceFormation"); // the previews follow the field
 
         Field3D field3D = host.Find<Field3D>("Field");
         (Vector3 left, Vector3 right) = field3D.GetScrumLine();
@@ -179,6 +183,7 @@ public class JobTests
         host.Do("Main Menu.ActivateResultsMenu", "wait 0.1");
         Assert.True(results.resultsDropdown.interactable && results.resultsButton.interactable);
         Assert.Matches("^Simulation 1/2<br>Surviving Knights: \\d+/20$", results.resultLabel.text);
+        Assert.Equal(new Vector2(250, 100), results.display.rectTransform.sizeDelta); // 30 by 12 within 300 by 100
         host.Do("Results.next");
         Assert.StartsWith("Simulation 2/2", results.resultLabel.text);
 

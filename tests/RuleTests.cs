@@ -62,7 +62,32 @@ public class KnightTests
     }
 
     [Fact]
-    public void HorseWoundsSlowAndThenKillAndDeathFreesTheCell()
+    public void AHitJustLeftOfAheadTurnsTheHorseStraightOn()
+    {
+        Knight knight = At(19, 1);
+        knight.DamageHorse(new Vector3(-0.1f, 0, 1));
+        knight.TakeMove(Scene.Field);
+        Assert.Equal(new Vector2Int(19, 2), knight.currentPosition.coords);
+    }
+
+    [Fact]
+    public void AnUnwoundedHorseBlockedAheadTurnsEitherWay()
+    {
+        Knight knight = At(19, 1);
+        Scene.Field.tryGetCell(new Vector2Int(19, 2), out Cell ahead);
+        var turns = new HashSet<int>();
+        for (int i = 0; i < 20; i++)
+        {
+            ahead.SetKnight(At(19, 0));
+            knight.TakeMove(Scene.Field);
+            turns.Add(knight.currentPosition.coords.x);
+            knight.ResetSimulation();
+        }
+        Assert.Equal(new[] { 18, 20 }, turns.OrderBy(x => x));
+    }
+
+    [Fact]
+    public void HorseWoundsSlowAndThenUnhorseTheKnightWhoGoesOnFoot()
     {
         Knight knight = At(10, 0);
         Cell cell = knight.currentPosition;
@@ -70,10 +95,9 @@ public class KnightTests
         Assert.Equal((true, true, 1, knight.maxSpeed), (knight.IsAlive(), knight.horse, knight.horseInjuries, knight.speed));
 
         knight.DamageHorse(Vector3.forward);
-        Assert.False(knight.IsAlive() || knight.horse);
-        Assert.True(knight.speed < knight.maxSpeed);
-        Assert.True(cell.IsEmpty() && cell.body);
-        Assert.False(host.Find<Field3D>("Field").tiles[10, 0].knightContainer.activeSelf);
+        Assert.Equal((true, false, 1, knight.maxSpeed / 2f - 1), (knight.IsAlive(), knight.horse, knight.knightInjuries, knight.speed));
+        Assert.Same(knight, cell.knight);
+        Assert.True(host.Find<Field3D>("Field").tiles[10, 0].knightContainer.activeSelf);
     }
 
     [Fact]
@@ -223,6 +247,18 @@ public class ResultTests
         Assert.Equal(field.knights.Select(k => (k.horseInjuries, k.knightInjuries, k.IsAlive(), k.currentPosition.coords.x, k.currentPosition.coords.y)),
             read.Select(k => (k.horseInjuries, k.knightInjuries, k.alive, k.endPosition.Item1, k.endPosition.Item2)));
         Assert.Equal(1, SimulationSettings.Instance.trialsCompleted);
+    }
+
+    [Fact]
+    public void ADeadKnightOnAnAlreadyPaintedCellIsNotCountedAsSurviving()
+    {
+        Host host = Scene.Start();
+        Field field = Scene.Field;
+        field.knights[1].DamageKnight(); field.knights[1].DamageKnight(); field.knights[1].DamageKnight();
+        field.knights[1].currentPosition = field.knights[0].currentPosition;
+        Result.Save(field);
+        host.Do("Main Menu.ActivateResultsMenu");
+        Assert.EndsWith("Surviving Knights: 19/20", host.Find<ResultDisplay>("Results").resultLabel.text);
     }
 }
 

@@ -66,7 +66,7 @@ public class CameraTrack : MonoBehaviour
         autoMove = false;
 
         float aspect = (float)Screen.width / Screen.height;
-        float hFov = Camera.main.fieldOfView * aspect;
+        float hFov = 2f * Mathf.Atan(Mathf.Tan(Camera.main.fieldOfView / 2f * Mathf.Deg2Rad) * aspect) * Mathf.Rad2Deg;
 
         Vector3 pos = corner + Vector3.forward * (length - 50f) + Vector3.right * (width/2f);
 

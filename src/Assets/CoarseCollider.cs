@@ -21,6 +21,7 @@ public class CoarseCollider : MonoBehaviour
 	private void OnDestroy()
 	{
 		tile.OnColorChange -= UpdateColor;
+		Destroy(material);
 	}
 
 	private void UpdateColor(Color color)

@@ -60,7 +60,11 @@ public class ArcherSettings
             drawWeightIndex = this.drawWeightIndex,
             firingSpeedAvg = this.firingSpeedAvg,
             firingSpeedVariance = this.firingSpeedVariance,
-            maxArrows = this.maxArrows
+            maxArrows = this.maxArrows,
+            distanceMod = this.distanceMod,
+            forwardMod = this.forwardMod,
+            flankingMod = this.flankingMod,
+            clusterMod = this.clusterMod
         };
     }
 

@@ -114,7 +114,7 @@ public class Field
             coords.y < 0 || coords.y >= length)
         {
             cell = null;
-            scrumReached = coords.y >= length;
+            scrumReached |= coords.y >= length;
             return false;
         }
         else {

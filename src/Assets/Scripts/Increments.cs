@@ -16,7 +16,7 @@ public class Increments {
         if (increments == 0) {
             return avg;
         }
-        float addition = step * Randomizer.Range(-increments, increments);
+        float addition = step * Randomizer.Range(-increments, increments + 1);
         return avg + addition;
     }
 

@@ -113,7 +113,7 @@ public class Knight
     private int VectorToDirection(Vector3 directionVector) {
         int result = Mathf.RoundToInt(Vector3.Angle(directionVector, Vector3.forward) / 45f) % 8;
         if (Vector3.Angle(directionVector, Vector3.right) > 90f) {
-            result = 8 - result;
+            result = (8 - result) % 8;
         }
         return result;
     }
@@ -140,7 +140,7 @@ public class Knight
         if (horse && horseInjuries > 0) {
             Randomizer.Shuffle(availableMoves);
         } else {
-            Randomizer.Shuffle(availableMoves, 1, 2);
+            Randomizer.Shuffle(availableMoves, 1, 3);
         }
     }
 
@@ -224,7 +224,7 @@ public class Knight
     {
         if (horse && horseInjuries > 1) {
             horse = false;
-            knightInjuries = 3;
+            knightInjuries += 1;
             speed = (maxSpeed / 2f) - knightInjuries;
         }
     }

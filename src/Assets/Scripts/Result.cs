@@ -48,7 +48,7 @@ public class Result
 
     public static void Save(Field field)
     {
-        FileStream fs = File.Create(SimulationSettings.Instance.CreateSavePath(field));
+        using FileStream fs = File.Create(SimulationSettings.Instance.CreateSavePath(field));
         Result result = new Result(field);
         BinaryFormatter formatter = new BinaryFormatter();
         formatter.Serialize(fs, result);
@@ -62,7 +62,7 @@ public class Result
             Debug.LogError("File not found");
             return;
         }
-        FileStream fs = File.OpenRead(path);
+        using FileStream fs = File.OpenRead(path);
         BinaryFormatter formatter = new BinaryFormatter();
         var newResult = (Result) formatter.Deserialize(fs);
         fs.Close();

@@ -115,7 +115,7 @@ public class SimulationManager : MonoBehaviour {
     public Formation CreateArcherFormation() {
         GameObject form = Instantiate(archerFormation, field3D.transform);
         form.transform.position = field3D.transform.position + new Vector3(field3D.scale.x * field.width / 2, 0, field3D.scale.y * field.length + 5);
-        form.transform.rotation = Quaternion.Euler(Vector3.back);
+        form.transform.rotation = Quaternion.LookRotation(Vector3.back);
         form.name = "Archer Formation";
         return form.GetComponent<Formation>();
     }

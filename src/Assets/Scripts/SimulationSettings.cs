@@ -33,7 +33,9 @@ public class SimulationSettings : MonoBehaviour {
 
     private void Start() {
         trialsCompleted = 0;
-        displayValues = instance.gameObject.AddComponent<CellValues>();
+        if (displayValues == null) {
+            displayValues = instance.gameObject.AddComponent<CellValues>();
+        }
     }
 
     public void SetDisplayConstraints(int maxWidth, int maxHeight) {
@@ -43,7 +45,7 @@ public class SimulationSettings : MonoBehaviour {
 
     public Vector2 GetDisplayDimensions(int width, int length) {
         float dispWidth, dispHeight;
-        if (length > width) {
+        if (length * this.maxDisplayWidth > width * this.maxDisplayHeight) {
             dispHeight = (float)this.maxDisplayHeight;
             dispWidth = dispHeight * ((float)width / (float)length);
         } else {

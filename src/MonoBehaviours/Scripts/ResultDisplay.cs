@@ -57,6 +57,7 @@ public class ResultDisplay : MonoBehaviour
     public void Setup(string directory)
     {
         cellValues = SimulationSettings.Instance.displayValues;
+        currentHeatmap = -1;
         resultDirectory = directory;
         LoadSettings();
         LoadResults();
@@ -125,9 +126,10 @@ public class ResultDisplay : MonoBehaviour
         BinaryFormatter formatter = new BinaryFormatter();
         foreach (string name in names)
         {
-            fs = File.OpenRead(name);
-            results.Add((Result)formatter.Deserialize(fs));
-            fs.Close();
+            using (fs = File.OpenRead(name))
+            {
+                results.Add((Result)formatter.Deserialize(fs));
+            }
         }
     }
 
@@ -255,6 +257,10 @@ public class ResultDisplay : MonoBehaviour
             var (x, y) = k.endPosition;
             if (displayImage.GetPixel(x, y) != cellValues.empty)
             {
+                if (!k.alive)
+                {
+                    aliveCounter--;
+                }
                 continue;
             }
             else if (!k.alive)

@@ -18,10 +18,10 @@ public class FormationSpawner : MonoBehaviour
     {
         field = GetComponent<Field3D>();
 
-        field.onFieldUpdate += UpdatePosition;
-
         mirrorTemplate = Instantiate(formationTemplate, this.transform);
         mirrorTransform = mirrorTemplate.transform;
+
+        field.onFieldUpdate += UpdatePosition; // after the mirror's own handler, added as it wakes, so that it stays flipped
     }
 
     // Update is called once per frame

@@ -80,7 +80,7 @@ public class MainMenu : MonoBehaviour
     }
 
     public void UpdateCellWidth(float value) {
-        settings.cellWidth = tileDimensions.minX + value * tileDimensions.maxX;
+        settings.cellWidth = tileDimensions.minX + value * (tileDimensions.maxX - tileDimensions.minX);
     }
 
     public void ValidateCellLength(string input) {
@@ -91,7 +91,7 @@ public class MainMenu : MonoBehaviour
     }
 
     public void UpdateCellLength(float value) {
-        settings.UpdateCellLength(tileDimensions.minY + value * tileDimensions.maxY);
+        settings.UpdateCellLength(tileDimensions.minY + value * (tileDimensions.maxY - tileDimensions.minY));
     }
 
     public void ValidateFormationWidth(string input) {

@@ -34,9 +34,10 @@ public class ResultsUI : MonoBehaviour
         BinaryFormatter formatter = new BinaryFormatter();
         foreach (string file in resultFiles)
         {
-            resultFile = File.OpenRead(file);
-            results.Add((Result) formatter.Deserialize(resultFile));
-            resultFile.Close();
+            using (resultFile = File.OpenRead(file))
+            {
+                results.Add((Result) formatter.Deserialize(resultFile));
+            }
         }
     }
 

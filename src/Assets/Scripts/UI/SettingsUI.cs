@@ -34,6 +34,7 @@ public class SettingsUI : MonoBehaviour
 
         if (updated) {
             SimulationSettings.Instance.Reset();
+            updated = false;
         }
     }
 
@@ -47,7 +48,9 @@ public class SettingsUI : MonoBehaviour
             value = -1;
             return false;
         }
-        value = int.Parse(text);
+        if (!int.TryParse(text, out value)) {
+            return false;
+        }
         updated = true;
         return true;
     }
@@ -58,7 +61,9 @@ public class SettingsUI : MonoBehaviour
             value = -1;
             return false;
         }
-        value = float.Parse(text);
+        if (!float.TryParse(text, out value)) {
+            return false;
+        }
         updated = true;
         return true;
     }
