@@ -65,9 +65,16 @@ public class KnightTests
     public void AHitJustLeftOfAheadTurnsTheHorseStraightOn()
     {
         Knight knight = At(19, 1);
-        knight.DamageHorse(new Vector3(-0.1f, 0, 1));
-        knight.TakeMove(Scene.Field);
-        Assert.Equal(new Vector2Int(19, 2), knight.currentPosition.coords);
+        var steps = new HashSet<Vector2Int>();
+        for (int i = 0; i < 40; i++) // a wounded horse picks ahead, up-left or up-right at random
+        {
+            knight.DamageHorse(new Vector3(-0.1f, 0, 1));
+            knight.TakeMove(Scene.Field);
+            steps.Add(knight.currentPosition.coords);
+            knight.ResetSimulation();
+        }
+        Assert.Equal(new[] { 18, 19, 20 }, steps.Select(c => c.x).OrderBy(x => x));
+        Assert.All(steps, c => Assert.Equal(2, c.y));
     }
 
     [Fact]
