@@ -18,7 +18,7 @@ public class JobTests
         Transform rig = host.Find("Field/Camera Rig").transform;
         Vector3 rigBefore = rig.position;
         host.Do("Main Menu.ValidatePadding 2", "Main Menu.ValidateFormationWidth 4", "Main Menu.ValidateFormationDepth 3",
-            "Main Menu.ValidateScrum 12", "Main Menu.ValidateCellLength 2", "Main Menu.UpdateCellLength 0.75", "Main Menu.UpdateCellWidth 0.25");
+            "Main Menu.ValidateScrum 12", "Main Menu.UpdateCellLength 0.75", "Main Menu.UpdateCellWidth 0.25");
         host.Wait(0.1f);
 
         Assert.Equal((8, 6), (field3D.width, field3D.length)); // 4 + 2 padding a side; 12 m / 4 m + 3 rows
