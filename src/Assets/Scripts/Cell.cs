@@ -27,7 +27,7 @@ public class Cell {
         updatePixel();
     }
 
-    public void SetKnight() {
+    public void ClearKnight() {
         knight = null;
         tile3D.SetKnightCollider(false);
         updatePixel();

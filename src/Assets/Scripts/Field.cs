@@ -81,7 +81,7 @@ public class Field
     private void ClearKnights() {
         foreach (Knight knight in knights)
         {
-            knight.currentPosition.SetKnight();
+            knight.currentPosition.ClearKnight();
         }
         knights.Clear();
     }

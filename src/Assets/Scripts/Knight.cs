@@ -154,7 +154,7 @@ public class Knight
         Cell cell;
         if (field.tryGetCell(currentPosition.coords + move, out cell)) {
             if (cell.IsEmpty()) {
-                currentPosition.SetKnight();
+                currentPosition.ClearKnight();
                 currentPosition = cell;
                 currentPosition.SetKnight(this);
                 return true;
@@ -239,7 +239,7 @@ public class Knight
     {
         if (!IsAlive() && !dead) {
             currentPosition.SetBody(true);
-            currentPosition.SetKnight();
+            currentPosition.ClearKnight();
             dead = true;
         }
     }
@@ -261,7 +261,7 @@ public class Knight
     {
         currentPosition.SetBody(false);
         if (currentPosition.knight == this) {
-            currentPosition.SetKnight();
+            currentPosition.ClearKnight();
         }
         currentPosition = startPosition;
         currentPosition.SetKnight(this);

@@ -210,8 +210,8 @@ public class ResultDisplay : MonoBehaviour
         gradientLabelMax.text = string.Format("> {0:F2} -", max);
 
         for (int i = 0; i < 4; i++) {
-            TMP_Text distanceLabel = Instantiate(gradientLabelZero, gradientLabelZero.transform.parent.transform);
-            gradientLabels.Add(distanceLabel);
+            TMP_Text gradientLabel = Instantiate(gradientLabelZero, gradientLabelZero.transform.parent.transform);
+            gradientLabels.Add(gradientLabel);
         }
     }
 
@@ -226,10 +226,10 @@ public class ResultDisplay : MonoBehaviour
 
         for (int i = 0; i < 4; i++) {
             float j = 0.2f * (i+1);
-            TMP_Text distanceLabel = gradientLabels[i];
-            distanceLabel.transform.position = Vector3.Lerp(gradientLabelZero.transform.position, gradientLabelMax.transform.position, j);
+            TMP_Text gradientLabel = gradientLabels[i];
+            gradientLabel.transform.position = Vector3.Lerp(gradientLabelZero.transform.position, gradientLabelMax.transform.position, j);
             float value = max * j;
-            distanceLabel.text = string.Format("{0:F2} -", value);
+            gradientLabel.text = string.Format("{0:F2} -", value);
         }
     }
 

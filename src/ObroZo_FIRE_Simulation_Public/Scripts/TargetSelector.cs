@@ -24,11 +24,11 @@ public static class TargetSelector
 		}
 
 		ArcherSettings settings = SimulationSettings.Instance.archerFormationSettings;
-		float maxRange = Mathf.Pow(settings.maxRange, 2);
+		float sqrMaxRange = Mathf.Pow(settings.maxRange, 2);
 		List<ScoredKnight> scoredTargets = new List<ScoredKnight>();
 		foreach (Knight knight in targets)
 		{
-			if ((archer.position - knight.GetTargetTransform().position).sqrMagnitude < maxRange) {
+			if ((archer.position - knight.GetTargetTransform().position).sqrMagnitude < sqrMaxRange) {
 				float score = ScoreKnight(archer, knight, settings);
 				scoredTargets.Add(new ScoredKnight(score, knight));
 			}

@@ -26,28 +26,28 @@ public class PenaltyBox : MonoBehaviour
         ApplyInputY(yPenalty);
     }
 
-    void ApplyInputX(AimPenalty yPenalty)
+    void ApplyInputX(AimPenalty xPenalty)
     {   
         float value;
         if(float.TryParse(x_threshold.text, out value))
         {
-            yPenalty.threshold = value;
+            xPenalty.threshold = value;
         }
         if(float.TryParse(x_multiplier.text, out value))
         {
-            yPenalty.multiplier = value;
+            xPenalty.multiplier = value;
         }
         if(float.TryParse(x_flat.text, out value))
         {
-            yPenalty.flatAdditivePenalty = value;
+            xPenalty.flatAdditivePenalty = value;
         }
         if(float.TryParse(x_perAdd.text, out value))
         {
-            yPenalty.perUnitAdditivePenalty = value;
+            xPenalty.perUnitAdditivePenalty = value;
         }
         if(float.TryParse(x_perMult.text, out value))
         {
-            yPenalty.perUnitMultiplier = value;
+            xPenalty.perUnitMultiplier = value;
         }
     }
 
