@@ -44,8 +44,8 @@ public class BowManager : MonoBehaviour
             return bow;
         }
         
-        int projectileMass = BowManager.validProjectileMass[projectileWeightIndex];
-        int drawWeight = BowManager.validDrawWeights[drawWeightIndex];
+        int projectileMass = validProjectileMass[projectileWeightIndex];
+        int drawWeight = validDrawWeights[drawWeightIndex];
         float launchVelocity = CalculateLaunchVelocity(projectileMass, drawWeight);
         bow = new Bow(drawWeight, projectileMass, launchVelocity);
         bows.Add((projectileWeightIndex, drawWeightIndex), bow);
@@ -53,7 +53,7 @@ public class BowManager : MonoBehaviour
     }
 
     public static float GetLaunchVelocity(int massIndex, int drawWeightIndex){
-        return BowManager.velocityTable[9 * massIndex + drawWeightIndex];
+        return velocityTable[validDrawWeights.Length * massIndex + drawWeightIndex];
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ public class BowManager : MonoBehaviour
             );
         }
 
-        float velocity =  velocityTable[(validDrawWeights.Length) * massIndex + drawIndex];
+        float velocity =  velocityTable[validDrawWeights.Length * massIndex + drawIndex];
 
         if (velocity == -1) {
             throw new IndexOutOfRangeException(
