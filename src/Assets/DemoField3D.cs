@@ -120,7 +120,7 @@ public class DemoField3D : MonoBehaviour
     {
         if (lastDist == archerDistance && lastRot == archerRotation) return;
 
-        archer.transform.localPosition = target.forward * (float)archerDistance;
+        archer.transform.localPosition = target.forward * archerDistance;
 
         archer.transform.RotateAround(target.position, Vector3.up, archerRotation);
         archer.transform.LookAt(target);

@@ -32,10 +32,8 @@ public class Archer : MonoBehaviour
     public void ApplySettings(ArcherSettings settings) {
         this.settings = settings;
         bow = settings.PickBow();
-        int drawWeight = bow.drawWeight;
-        int arrowWeight = bow.arrowWeight;
-        this.drawWeight = drawWeight;
-        this.arrowWeight = arrowWeight;
+        drawWeight = bow.drawWeight;
+        arrowWeight = bow.arrowWeight;
         firingSpeed = settings.PickFiringSpeed();
         timestep = SimulationSettings.Instance.GetTimestep();
         arrowsFired = 0;

@@ -1,4 +1,3 @@
-using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using UnityEngine;
 using System;

@@ -46,11 +46,11 @@ public class SimulationSettings : MonoBehaviour {
     public Vector2 GetDisplayDimensions(int width, int length) {
         float dispWidth, dispHeight;
         if (length * this.maxDisplayWidth > width * this.maxDisplayHeight) {
-            dispHeight = (float)this.maxDisplayHeight;
-            dispWidth = dispHeight * ((float)width / (float)length);
+            dispHeight = this.maxDisplayHeight;
+            dispWidth = dispHeight * ((float)width / length);
         } else {
-            dispWidth = (float)this.maxDisplayWidth;
-            dispHeight = dispWidth * ((float)length / (float)width);
+            dispWidth = this.maxDisplayWidth;
+            dispHeight = dispWidth * ((float)length / width);
         }
         return new Vector2(dispWidth, dispHeight);
     }
@@ -101,9 +101,7 @@ public class SimulationSettings : MonoBehaviour {
         string path = Path.Combine(directory, "settings.dat");
         string json = File.ReadAllText(path);
 
-        FieldSettings temp = JsonUtility.FromJson<FieldSettings>(json);
-
-        fieldSettings = temp;
+        fieldSettings = JsonUtility.FromJson<FieldSettings>(json);
     }
     
     public float GetTimestep()

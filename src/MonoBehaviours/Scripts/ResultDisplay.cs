@@ -148,7 +148,7 @@ public class ResultDisplay : MonoBehaviour
     {
         for (int i = 0; i<5; i++)
         {
-            TMP_Text distanceLabel = Instantiate(distanceZero, distanceZero.transform.parent.transform);
+            TMP_Text distanceLabel = Instantiate(distanceZero, distanceZero.transform.parent);
             distanceLabels.Add(distanceLabel);
         }
     }
@@ -160,7 +160,7 @@ public class ResultDisplay : MonoBehaviour
             SetupDistanceLabels();
         }
 
-        float length = display.rectTransform.sizeDelta.y * ((float)(settings.scrumDistanceTiles)/this.length);
+        float length = display.rectTransform.sizeDelta.y * ((float)settings.scrumDistanceTiles/this.length);
         Vector2 topPosition = new Vector2(display.rectTransform.sizeDelta.x/2 + 5, display.rectTransform.sizeDelta.y/2);
         Vector2 bottomPosition = topPosition + Vector2.down * length;
         distanceZero.rectTransform.anchoredPosition = topPosition;
@@ -210,7 +210,7 @@ public class ResultDisplay : MonoBehaviour
         gradientLabelMax.text = string.Format("> {0:F2} -", max);
 
         for (int i = 0; i < 4; i++) {
-            TMP_Text gradientLabel = Instantiate(gradientLabelZero, gradientLabelZero.transform.parent.transform);
+            TMP_Text gradientLabel = Instantiate(gradientLabelZero, gradientLabelZero.transform.parent);
             gradientLabels.Add(gradientLabel);
         }
     }
@@ -360,11 +360,7 @@ public class ResultDisplay : MonoBehaviour
 
         colorVec3 = Vector3.Lerp(HSVs[lowerBounds], HSVs[upperBounds], value);
 
-        var (h, s, v) = (colorVec3.x, colorVec3.y, colorVec3.z);
-
-        Color newColor = Color.HSVToRGB(h, s, v);
-
-        return newColor;
+        return Color.HSVToRGB(colorVec3.x, colorVec3.y, colorVec3.z);
     }
 
     Color GetGradientColor(int value)

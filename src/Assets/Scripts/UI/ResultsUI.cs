@@ -7,8 +7,6 @@ using System.Linq;
 using TMPro;
 using System.Runtime.Serialization.Formatters.Binary;
 
-using Directory = System.IO.Directory;
-
 public class ResultsUI : MonoBehaviour
 {
     public FieldSettings settings;
@@ -47,7 +45,7 @@ public class ResultsUI : MonoBehaviour
 
     public void PopulateHistoryDropdown()
     {
-        string path = Path.Combine(new string[] { Application.persistentDataPath });
+        string path = Path.Combine(Application.persistentDataPath);
         directories = Directory.GetDirectories(path);
 
         resultsDropdown.ClearOptions();
